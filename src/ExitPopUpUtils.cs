@@ -1,0 +1,17 @@
+using UnityEngine;
+
+public class ExitPopUpUtils : MonoBehaviour
+{
+    [SerializeField] private GameObject exitPopUp;
+
+    public void ShowExitPopUps()
+    {
+        exitPopUp.SetActive(true);
+    }
+
+    // The popup's confirm button.
+    public void ConfirmExit()
+    {
+        Application.Quit();
+    }
+}
