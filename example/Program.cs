@@ -28,10 +28,10 @@ public class GameScene
         Create("LeaderBoardHandler", scene).AddComponent<LeaderBoardHandler>();
         GameObject audio = Create("AudioManager", scene);
         AudioSource music = audio.AddComponent<AudioSource>();
-        music.clip = new AudioClip { name = "music" };
+        music.clip = new AudioClip();
         music.loop = true;
         Wire(audio.AddComponent<AudioManager>(), "musicSource", music, "effectsSource", audio.AddComponent<AudioSource>(),
-            "circleMovedClip", new AudioClip { name = "moved" }, "circleHitClip", new AudioClip { name = "hit" });
+            "circleMovedClip", new AudioClip(), "circleHitClip", new AudioClip());
 
         GameObject center = Create("CenterCircle", scene);
         center.AddComponent<MeshFilter>();
@@ -48,6 +48,8 @@ public class GameScene
         disk.AddComponent<MovingCircle>().cricleRadius = 0.3f;
 
         GameObject canvas = Create("Canvas", scene);
+        ExitPopUpUtils exitPopUpUtils = canvas.AddComponent<ExitPopUpUtils>();
+        GameUI gameUI = canvas.AddComponent<GameUI>();
         Text score = AddText("Score", canvas);
         GameObject screen = Create("GameOverScreen", canvas);
         GameObject title = Create("MainMenuTitle", screen);
@@ -55,14 +57,14 @@ public class GameScene
         Text gameOverScore = AddText("GameOverScore", gameOver);
         Text topScore = AddText("TopScore", gameOver);
         Button play = AddButton("play", screen);
-        Image soundImage = AddButton("sound", screen).gameObject.AddComponent<Image>();
-        AddButton("share", screen);
-        AddButton("leaderboard", screen);
+        Image soundImage = AddButton("sound", screen, gameUI.ToggleSound).gameObject.AddComponent<Image>();
+        AddButton("share", screen, gameUI.ShareScreenShot);
+        AddButton("leaderboard", screen, gameUI.ShowLeaderboard);
         GameObject pro = Create("ProContainer", screen);
-        AddButton("removeads", pro);
+        AddButton("removeads", pro, gameUI.RemoveAds);
         GameObject exitPopUp = Create("ExitPopUp", canvas);
         exitPopUp.SetActive(false);
-        AddButton("yes", exitPopUp);
+        AddButton("yes", exitPopUp, exitPopUpUtils.ConfirmExit);
 
         GameObject game = Create("Game", scene);
         ShareUtils shareUtils = game.AddComponent<ShareUtils>();
@@ -76,17 +78,10 @@ public class GameScene
             "circlesContainer", Create("CirclesContainer", scene), "shadowMaterial", new Material(),
             "circleDisappearMaterial", new Material(), "circleMaterial", new Material(),
             "movingDisk", disk, "circlePrefab", ring, "centerCircle", center);
-        ExitPopUpUtils exitPopUpUtils = canvas.AddComponent<ExitPopUpUtils>();
         Wire(exitPopUpUtils, "exitPopUp", exitPopUp);
-        GameUI gameUI = canvas.AddComponent<GameUI>();
         Wire(gameUI, "proContainer", pro, "gameOverContainer", screen, "exitPopUtils", exitPopUpUtils,
             "soundImage", soundImage, "soundSprites", new[] { new Sprite { name = "off" }, new Sprite { name = "on" } },
             "shareImageUtils", shareUtils);
-        Listen("sound", gameUI.ToggleSound);
-        Listen("share", gameUI.ShareScreenShot);
-        Listen("leaderboard", gameUI.ShowLeaderboard);
-        Listen("removeads", gameUI.RemoveAds);
-        Listen("yes", exitPopUpUtils.ConfirmExit);
         scene.SetActive(true);
     }
 
@@ -98,13 +93,15 @@ public class GameScene
         }
     }
 
-    // A hidden button can't be pressed.
-    public void Press(string button)
+    // Presses the button of that name; a hidden one can't be pressed. False where there is no such button.
+    public bool Press(string button)
     {
-        if (objects[button].activeInHierarchy)
+        Button pressed = objects.GetValueOrDefault(button)?.GetComponent<Button>();
+        if (pressed != null && pressed.gameObject.activeInHierarchy)
         {
-            objects[button].GetComponent<Button>().onClick.Invoke();
+            pressed.onClick.Invoke();
         }
+        return pressed != null;
     }
 
     // The rings by slot, 5 the outermost, as GameController holds them.
@@ -119,18 +116,15 @@ public class GameScene
         return Wrap((float)(Math.Atan2(position.y, position.x) * 180 / Math.PI));
     }
 
-    public static float Wrap(float degrees)
-    {
-        return ((degrees % 360) + 360) % 360;
-    }
+    public static float Wrap(float degrees) => ((degrees % 360) + 360) % 360;
 
     // What the screen shows: the active titles and panels with their texts and sprites, then the disk's angle and each
     // ring's gap from the outermost in, as GameController.CheckCollision reads them.
     public string Describe()
     {
-        List<string> parts = ui.Where(o => o.activeInHierarchy).Select(o =>
-            o.name + (o.GetComponent<Text>() == null ? "" : " \"" + o.GetComponent<Text>().text + "\"")
-            + (o.GetComponent<Image>() == null ? "" : "[" + o.GetComponent<Image>().sprite.name + "]")).ToList();
+        List<string> parts = ui.Where(o => o.activeInHierarchy).Select(o => o.name
+            + (o.GetComponent<Text>() is Text text ? " \"" + text.text + "\"" : "")
+            + (o.GetComponent<Image>() is Image image ? "[" + image.sprite.name + "]" : "")).ToList();
         if (objects["Disk"].activeInHierarchy)
         {
             parts.Add("| disk " + DiskAngle().ToString("0") + " | gaps");
@@ -155,19 +149,13 @@ public class GameScene
         return created;
     }
 
-    private Text AddText(string name, GameObject parent)
-    {
-        return Create(name, parent).AddComponent<Text>();
-    }
+    private Text AddText(string name, GameObject parent) => Create(name, parent).AddComponent<Text>();
 
-    private Button AddButton(string name, GameObject parent)
+    private Button AddButton(string name, GameObject parent, UnityEngine.Events.UnityAction onClick = null)
     {
-        return Create(name, parent).AddComponent<Button>();
-    }
-
-    private void Listen(string button, UnityEngine.Events.UnityAction call)
-    {
-        objects[button].GetComponent<Button>().onClick.AddListener(call);
+        Button button = Create(name, parent).AddComponent<Button>();
+        button.onClick.AddListener(onClick);
+        return button;
     }
 
     private static void AddCircleMesh(GameObject target, float innerRadius, float circleWidth, float endAngle)
@@ -193,47 +181,27 @@ public class GameScene
 
 public static class Program
 {
-    private const string COMMANDS = "commands: play, tap, wait SECONDS, back, yes, sound, share, leaderboard, removeads";
-
     public static void Main()
     {
         bool quit = false;
         Application.quitting += () => quit = true;
         GameScene scene = new GameScene();
         scene.Run(GameScene.FRAME);
-        Console.WriteLine(COMMANDS);
+        Console.WriteLine("commands: play, tap, wait SECONDS, back, yes, sound, share, leaderboard, removeads");
         Console.WriteLine(scene.Describe());
         string line;
         while (!quit && (line = Console.ReadLine()) != null)
         {
-            string[] words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries).Append("").ToArray();
             float seconds = 0.5f;
-            switch (words.FirstOrDefault())
+            if (words[0] == "tap" || words[0] == "back")
             {
-                case "tap":
-                    EngineHost.Press(KeyCode.Mouse0);
-                    break;
-                case "back":
-                    EngineHost.Press(KeyCode.Escape);
-                    break;
-                case "wait":
-                    if (words.Length < 2 || !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds))
-                    {
-                        Console.WriteLine("wait takes SECONDS");
-                        continue;
-                    }
-                    break;
-                case "play":
-                case "yes":
-                case "sound":
-                case "share":
-                case "leaderboard":
-                case "removeads":
-                    scene.Press(words[0]);
-                    break;
-                default:
-                    Console.WriteLine(COMMANDS);
-                    continue;
+                EngineHost.Press(words[0] == "tap" ? KeyCode.Mouse0 : KeyCode.Escape);
+            }
+            else if (words[0] == "wait" ? !float.TryParse(words[1], NumberStyles.Float, CultureInfo.InvariantCulture, out seconds) : !scene.Press(words[0]))
+            {
+                Console.WriteLine("unknown command: " + line);
+                continue;
             }
             if (!quit)
             {

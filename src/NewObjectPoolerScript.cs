@@ -8,8 +8,7 @@ public class NewObjectPoolerScript
     private bool willGrow;
     private List<GameObject> pooledObjects = new List<GameObject>();
 
-    // willGrow lets the pool pass pooledAmount when every copy is in use; createNow makes the copies at once
-    // instead of on demand.
+    // willGrow: the pool passes pooledAmount when every copy is in use; createNow: the copies are made at once.
     public NewObjectPoolerScript(GameObject pooledObject, int pooledAmount, bool willGrow, bool createNow)
     {
         this.pooledObject = pooledObject;

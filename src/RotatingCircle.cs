@@ -16,20 +16,9 @@ public class RotatingCircle : MonoBehaviour
 
     public bool IsOscilatingSpace { get; private set; }
 
-    public BuildCircleMesh CircleMesh
-    {
-        get { return GetComponent<BuildCircleMesh>(); }
-    }
-
-    public CircleCollider2D CircleCollider
-    {
-        get { return GetComponent<CircleCollider2D>(); }
-    }
-
-    public MeshRenderer CircleMeshRenderer
-    {
-        get { return GetComponent<MeshRenderer>(); }
-    }
+    public BuildCircleMesh CircleMesh => GetComponent<BuildCircleMesh>();
+    public CircleCollider2D CircleCollider => GetComponent<CircleCollider2D>();
+    public MeshRenderer CircleMeshRenderer => GetComponent<MeshRenderer>();
 
     // Pooled rings are enabled again and again, so each use starts clean.
     void OnEnable()

@@ -63,10 +63,7 @@ namespace Soomla.Store
     {
         internal static PurchasableVirtualItem[] goods;
 
-        public static PurchasableVirtualItem GetPurchasableItemWithProductId(string productId)
-        {
-            return Array.Find(goods, item => ((PurchaseWithMarket)item.PurchaseType).MarketItem.ProductId == productId);
-        }
+        public static PurchasableVirtualItem GetPurchasableItemWithProductId(string productId) => Array.Find(goods, item => ((PurchaseWithMarket)item.PurchaseType).MarketItem.ProductId == productId);
     }
 
     // Balances last for the whole run, as a device's store keeps them.

@@ -9,8 +9,8 @@ namespace UnityEngine
 {
     public enum KeyCode
     {
-        Escape = 27,
-        Mouse0 = 323
+        Escape,
+        Mouse0
     }
 
     public static class Input

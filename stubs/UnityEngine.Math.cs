@@ -29,24 +29,18 @@ namespace UnityEngine
     {
         private float z;
 
-        public Vector3 eulerAngles
-        {
-            get { return new Vector3(0, 0, ((z % 360) + 360) % 360); }
-        }
+        public Vector3 eulerAngles => new Vector3(0, 0, ((z % 360) + 360) % 360);
 
-        public static Quaternion Euler(float x, float y, float z)
-        {
-            return new Quaternion { z = z };
-        }
+        public static Quaternion Euler(float x, float y, float z) => new Quaternion { z = z };
     }
 
-    public record struct Color(float r, float g, float b, float a = 1)
+    public record struct Color(float r, float g, float b)
     {
         // Clamped, and exactly the end colour at t = 1.
         public static Color Lerp(Color from, Color to, float t)
         {
             t = Mathf.Clamp01(t);
-            return new Color(from.r * (1 - t) + to.r * t, from.g * (1 - t) + to.g * t, from.b * (1 - t) + to.b * t, from.a * (1 - t) + to.a * t);
+            return new Color(from.r * (1 - t) + to.r * t, from.g * (1 - t) + to.g * t, from.b * (1 - t) + to.b * t);
         }
     }
 

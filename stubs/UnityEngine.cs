@@ -4,6 +4,7 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using Pair = (UnityEngine.CircleCollider2D, UnityEngine.CircleCollider2D);
 
 namespace UnityEngine
 {
@@ -25,9 +26,6 @@ namespace UnityEngine
                 clone.gameObject = copy;
                 copy.components.Add(clone);
             }
-            copy.transform.position = original.transform.position;
-            copy.transform.rotation = original.transform.rotation;
-            copy.transform.localScale = original.transform.localScale;
             copy.SetActive(original.activeSelf);
             return copy;
         }
@@ -50,30 +48,17 @@ namespace UnityEngine
 
         public Transform transform { get; private set; }
         public bool activeSelf { get; private set; }
-        public bool activeInHierarchy
-        {
-            get { return activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); }
-        }
-        public GameObject gameObject
-        {
-            get { return this; }
-        }
+        public bool activeInHierarchy => activeSelf && (transform.parent == null || transform.parent.gameObject.activeInHierarchy);
+        public GameObject gameObject => this;
 
         public T AddComponent<T>() where T : Component, new()
         {
             T component = new T { gameObject = this };
             components.Add(component);
-            if (activeInHierarchy && component is MonoBehaviour behaviour)
-            {
-                behaviour.Enable();
-            }
             return component;
         }
 
-        public T GetComponent<T>()
-        {
-            return components.OfType<T>().FirstOrDefault();
-        }
+        public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
         public void SetActive(bool value)
         {
@@ -120,20 +105,11 @@ namespace UnityEngine
     public class Component : Object
     {
         public GameObject gameObject { get; internal set; }
-        public Transform transform
-        {
-            get { return gameObject.transform; }
-        }
+        public Transform transform => gameObject.transform;
 
-        public T GetComponent<T>()
-        {
-            return gameObject.GetComponent<T>();
-        }
+        public T GetComponent<T>() => gameObject.GetComponent<T>();
 
-        internal Component Clone()
-        {
-            return (Component)MemberwiseClone();
-        }
+        internal Component Clone() => (Component)MemberwiseClone();
     }
 
     public class Transform : Component
@@ -145,10 +121,7 @@ namespace UnityEngine
 
         public Transform parent { get; private set; }
 
-        private float Angle
-        {
-            get { return localAngle + (parent == null ? 0 : parent.Angle); }
-        }
+        private float Angle => localAngle + (parent == null ? 0 : parent.Angle);
 
         public Vector3 position
         {
@@ -246,10 +219,7 @@ namespace UnityEngine
     {
         public static float time { get; internal set; }
         public static float deltaTime { get; internal set; }
-        public static float realtimeSinceStartup
-        {
-            get { return time; }
-        }
+        public static float realtimeSinceStartup => time;
     }
 
     // The host's side of the engine (what Unity's player does): runs frames, presses keys, unloads the scene.
@@ -258,7 +228,7 @@ namespace UnityEngine
         internal static int frame;
         internal static bool focusReturns;
         internal static List<Coroutine> coroutines = new List<Coroutine>();
-        private static Dictionary<(CircleCollider2D, CircleCollider2D), bool> contacts = new Dictionary<(CircleCollider2D, CircleCollider2D), bool>();
+        private static Dictionary<Pair, bool> contacts = new Dictionary<Pair, bool>();
 
         public static void RunFrame(float deltaTime)
         {
@@ -319,13 +289,13 @@ namespace UnityEngine
         private static void CheckTriggers()
         {
             List<CircleCollider2D> colliders = GameObject.all.Where(o => o.activeInHierarchy).Select(o => o.GetComponent<CircleCollider2D>()).Where(c => c != null).ToList();
-            Dictionary<(CircleCollider2D, CircleCollider2D), bool> seen = new Dictionary<(CircleCollider2D, CircleCollider2D), bool>();
-            List<(CircleCollider2D, CircleCollider2D)> entered = new List<(CircleCollider2D, CircleCollider2D)>();
+            Dictionary<Pair, bool> seen = new Dictionary<Pair, bool>();
+            List<Pair> entered = new List<Pair>();
             for (int i = 0; i < colliders.Count; i++)
             {
                 for (int j = i + 1; j < colliders.Count; j++)
                 {
-                    (CircleCollider2D, CircleCollider2D) pair = (colliders[i], colliders[j]);
+                    Pair pair = (colliders[i], colliders[j]);
                     bool overlaps = Vector3.Distance(colliders[i].transform.position, colliders[j].transform.position) < colliders[i].radius + colliders[j].radius;
                     if (contacts.TryGetValue(pair, out bool overlapped) && !overlapped && overlaps)
                     {
