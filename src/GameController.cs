@@ -459,9 +459,7 @@ public class GameController : MonoBehaviour
         GameObject containerParent;
         containerParent = movingDisk.transform.parent.gameObject;
         float size = 0f;
-        // This reads m_Circles[currentParentIndex - 1] before the index check below, so it needs
-        // currentParentIndex of at least 1 to stay in bounds.
-        float disp = movingDiskRadius * 17 / m_Circles[currentParentIndex - 1].CircleMesh.innerRadius;
+        float disp = movingDiskRadius * 17 / (currentParentIndex >= 1 ? m_Circles[currentParentIndex - 1] : containerParent.GetComponent<RotatingCircle>()).CircleMesh.innerRadius;
 
         if (currentParentIndex >= 1)
         {
@@ -477,7 +475,7 @@ public class GameController : MonoBehaviour
         // Each step inward shortens the radius by 12 units.
         distanceToCenter -= 12;
         movingDisk.transform.position = new Vector3(distanceToCenter * Mathf.Cos(size), distanceToCenter * Mathf.Sin(size));
-        if (currentParentIndex >= 0)
+        if (currentParentIndex >= 1)
         {
             movingDisk.transform.SetParent(m_Circles[currentParentIndex - 1].transform);
             currentParentIndex -= 1;            

@@ -26,7 +26,7 @@ public class GameUI : MonoBehaviour
 
     void Start()
     {
-        // Unsubscribed after the first purchase event in onMarketPurchase.
+        // Unsubscribed after the first purchase event in onMarketPurchase, or in OnDestroy.
         StoreEvents.OnMarketPurchase += onMarketPurchase;
 
         if (!DataManager.Instance.Initialized)
@@ -99,6 +99,11 @@ public class GameUI : MonoBehaviour
         if(pvi.ItemId.Equals("pro_package")) {
             proContainer.SetActive(false);
         }
+    }
+
+    void OnDestroy()
+    {
+        StoreEvents.OnMarketPurchase -= onMarketPurchase;
     }
 
     public void CheckSounds()

@@ -60,8 +60,13 @@ namespace UnityEngine
 
         public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 
+        // An object of an unloaded scene is destroyed, and Unity refuses it.
         public void SetActive(bool value)
         {
+            if (!all.Contains(this))
+            {
+                throw new InvalidOperationException(name + " has been destroyed");
+            }
             activeSelf = value;
             Refresh();
         }
@@ -93,11 +98,11 @@ namespace UnityEngine
             }
         }
 
-        internal void Send(string message, object argument)
+        internal void Send(string message, params object[] arguments)
         {
             foreach (MonoBehaviour behaviour in components.OfType<MonoBehaviour>().ToList())
             {
-                behaviour.Send(message, argument);
+                behaviour.Send(message, arguments);
             }
         }
     }
@@ -267,6 +272,7 @@ namespace UnityEngine
             foreach (GameObject gameObject in GameObject.all.ToList())
             {
                 gameObject.SetActive(false);
+                gameObject.Send("OnDestroy");
             }
             GameObject.all.Clear();
             coroutines.Clear();

@@ -88,6 +88,12 @@ public class GameTests : IDisposable
         Assert.InRange(Delta(GapCenter(scene.Rings()[5]) - scene.DiskAngle()), -0.5f, 0.5f);
         Assert.Equal("0", Text("Score"));
         Assert.False(Shows("GameOverScreen"));
+        GameController game = scene.objects["Game"].GetComponent<GameController>();
+        for (int step = 0; step < 6; step++)
+        {
+            game.SetMoveDiskPos();
+        }
+        Assert.Same(scene.Rings()[0].transform, scene.objects["Disk"].transform.parent);
     }
 
     [Fact]
@@ -187,6 +193,7 @@ public class GameTests : IDisposable
     [Fact]
     public void RemoveAdsIsNotPaidUntilThePurchaseComes()
     {
+        Restart();
         scene.Press("removeads");
         Assert.Equal(1, Logged("pro_package was not paid"));
         Assert.True(Shows("ProContainer"));
