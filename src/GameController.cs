@@ -242,7 +242,7 @@ public class GameController : MonoBehaviour
 
     void SetupColorScheme(int index)
     {
-        int colId = 0;
+        int colId;
         if (index >= 0)
         {
             colId = index;
@@ -325,14 +325,13 @@ public class GameController : MonoBehaviour
         Vector3 spaceCircleChance = GetChanceFrom(randomOscilateChances);
         Vector3 circleTestingChance = GetChanceFrom(randomMaxSpeedChance);
         float initialRotationMaxSpeed = circleTestingChance.y;
-        float circleRadiusCoeff = 0f;
 
         // Ring index i sits (width + spacing) * i + spacing beyond the center radius; for example
         // width 10 and spacing 6 put ring 2 at 38.
-        circleRadiusCoeff = (startArcWidth + arcsSpacing) * index + arcsSpacing;
+        float circleRadiusCoeff = (startArcWidth + arcsSpacing) * index + arcsSpacing;
         RotatingCircle rotatingCircle = circlesPooler.GetPooledObject().GetComponent<RotatingCircle>();
 
-        rotatingCircle.M_Angle = UnityEngine.Random.Range(0f, initialRotationMaxSpeed);
+        rotatingCircle.M_Angle = Random.Range(0f, initialRotationMaxSpeed);
         rotatingCircle.M_Direction = Random.Range(0, 2) > 0;
         // When this ring would turn the same way at nearly the same speed (within 35) as the
         // previous one, its direction is flipped so neighbours don't move together.
@@ -376,9 +375,9 @@ public class GameController : MonoBehaviour
         rotatingCircle.gameObject.SetActive(true);
 
         // If already have oscilated space, start almost randomly
-        if (UnityEngine.Random.Range(0, 10) < spaceCircleChance.y && spaceCircleChance.z > rotatingCircle.CircleMesh.endAngle)
+        if (Random.Range(0, 10) < spaceCircleChance.y && spaceCircleChance.z > rotatingCircle.CircleMesh.endAngle)
         {
-            rotatingCircle.SpaceOscilationSpeed = UnityEngine.Random.Range(1f, 3.5f);
+            rotatingCircle.SpaceOscilationSpeed = Random.Range(1f, 3.5f);
             rotatingCircle.OscilateSpace(spaceCircleChance.z);
         }
         rotatingCircle.CircleMeshRenderer.material = circleMaterial;
@@ -456,14 +455,12 @@ public class GameController : MonoBehaviour
 
     public void SetMoveDiskPos()
     {
-        GameObject containerParent;
-        containerParent = movingDisk.transform.parent.gameObject;
+        GameObject containerParent = movingDisk.transform.parent.gameObject;
         float size = 0f;
         float disp = movingDiskRadius * 17 / (currentParentIndex >= 1 ? m_Circles[currentParentIndex - 1] : containerParent.GetComponent<RotatingCircle>()).CircleMesh.innerRadius;
 
         if (currentParentIndex >= 1)
         {
-            RotatingCircle circleScript = m_Circles[currentParentIndex - 1];
             size = (m_Circles[currentParentIndex - 1].transform.rotation.eulerAngles.z + (360 - m_Circles[currentParentIndex - 1].CircleMesh.endAngle) - disp + 90) * Mathf.PI / 180;
         }
         else
@@ -521,7 +518,7 @@ public class GameController : MonoBehaviour
         isMoving = true;
         // Target radius is one ring step further out than slot index, which is slot index + 1 in
         // the shifted array.
-        float currentRadius = centerRadius + (this.startArcWidth + arcsSpacing) * (index + 1) + arcsSpacing;
+        float currentRadius = centerRadius + (startArcWidth + arcsSpacing) * (index + 1) + arcsSpacing;
         float startRadius = m_Circles[index].CircleMesh.innerRadius;
         float startTime = Time.time;
 
@@ -646,7 +643,7 @@ public class GameController : MonoBehaviour
 
         yield return new WaitForSeconds(0.9f);
         // Interstitials are shown at most once per 60 units of GetCurrentTime.
-        if(DataManager.Instance.GetCurrentTime() - lastTimeInterstetial >= (60)) {
+        if(DataManager.Instance.GetCurrentTime() - lastTimeInterstetial >= 60) {
             lastTimeInterstetial = DataManager.Instance.GetCurrentTime();
             IABHandler.Instance.AdScript.ShowInterstitial();
         }
