@@ -46,7 +46,7 @@ public class GameController : MonoBehaviour
 
     private float arcsSpacing;
     private bool prevDirection;
-    private float prevRotAngle;
+    private float prevRotSpeed;
 
     private float distanceToCenter;
     private int currentParentIndex;
@@ -75,7 +75,7 @@ public class GameController : MonoBehaviour
 
     public GameController()
     {
-        prevRotAngle = -360;
+        prevRotSpeed = -360;
         randomOscilateChances = new Vector3[4] {
             new Vector3(0, 0, 340),
             new Vector3(12, 3, 340),
@@ -232,9 +232,9 @@ public class GameController : MonoBehaviour
         distanceToCenter = (startArcWidth + arcsSpacing) * NO_ARCS + arcsSpacing + movingDiskRadius / 2;
         // Angle in radians of the middle of ring 5's gap: its z rotation plus half the gap width
         // (360 minus endAngle), plus 90 degrees so that zero points up.
-        float size = (m_Circles[5].gameObject.transform.rotation.eulerAngles.z + (360 - m_Circles[5].CircleMesh.endAngle) / 2 + 90) * Mathf.PI / 180;
+        float angle = (m_Circles[5].gameObject.transform.rotation.eulerAngles.z + (360 - m_Circles[5].CircleMesh.endAngle) / 2 + 90) * Mathf.PI / 180;
 
-        movingDisk.transform.position = new Vector3(distanceToCenter * Mathf.Cos(size), distanceToCenter * Mathf.Sin(size));
+        movingDisk.transform.position = new Vector3(distanceToCenter * Mathf.Cos(angle), distanceToCenter * Mathf.Sin(angle));
         movingDisk.transform.SetParent(m_Circles[5].transform);
         currentParentIndex = (NO_ARCS - 1);
         isGameOver = false;
@@ -321,31 +321,31 @@ public class GameController : MonoBehaviour
     void CreateCircle(int index, bool animate)
     {
         currentNoCircles++;
-        float randomAngleCheck = 35;
+        float randomSpeedCheck = 35;
         Vector3 spaceCircleChance = GetChanceFrom(randomOscilateChances);
-        Vector3 circleTestingChance = GetChanceFrom(randomMaxSpeedChance);
-        float initialRotationMaxSpeed = circleTestingChance.y;
+        Vector3 maxSpeedChance = GetChanceFrom(randomMaxSpeedChance);
+        float initialRotationMaxSpeed = maxSpeedChance.y;
 
         // Ring index i sits (width + spacing) * i + spacing beyond the center radius; for example
         // width 10 and spacing 6 put ring 2 at 38.
         float circleRadiusCoeff = (startArcWidth + arcsSpacing) * index + arcsSpacing;
         RotatingCircle rotatingCircle = circlesPooler.GetPooledObject().GetComponent<RotatingCircle>();
 
-        rotatingCircle.M_Angle = Random.Range(0f, initialRotationMaxSpeed);
-        rotatingCircle.M_Direction = Random.Range(0, 2) > 0;
+        rotatingCircle.RotationSpeed = Random.Range(0f, initialRotationMaxSpeed);
+        rotatingCircle.Direction = Random.Range(0, 2) > 0;
         // When this ring would turn the same way at nearly the same speed (within 35) as the
         // previous one, its direction is flipped so neighbours don't move together.
-        if (rotatingCircle.M_Direction == prevDirection && prevRotAngle - randomAngleCheck < rotatingCircle.M_Angle && prevRotAngle + randomAngleCheck > rotatingCircle.M_Angle)
+        if (rotatingCircle.Direction == prevDirection && prevRotSpeed - randomSpeedCheck < rotatingCircle.RotationSpeed && prevRotSpeed + randomSpeedCheck > rotatingCircle.RotationSpeed)
         {
-            rotatingCircle.M_Direction = !rotatingCircle.M_Direction;
+            rotatingCircle.Direction = !rotatingCircle.Direction;
             // When both speeds are below 35, flipping is not enough, so the speed is raised by 35.
-            if (prevRotAngle < randomAngleCheck && rotatingCircle.M_Angle < randomAngleCheck)
+            if (prevRotSpeed < randomSpeedCheck && rotatingCircle.RotationSpeed < randomSpeedCheck)
             {
-                rotatingCircle.M_Angle += randomAngleCheck;
+                rotatingCircle.RotationSpeed += randomSpeedCheck;
             }
         }
-        prevDirection = rotatingCircle.M_Direction;
-        prevRotAngle = rotatingCircle.M_Angle;
+        prevDirection = rotatingCircle.Direction;
+        prevRotSpeed = rotatingCircle.RotationSpeed;
 
         Vector3 randomArcSize = GetChanceFrom(randomMaxAngleSize);
         // Assign random space based on score
@@ -354,8 +354,8 @@ public class GameController : MonoBehaviour
         rotatingCircle.SpaceStartAngle = rotatingCircle.CircleMesh.endAngle;
         float rotationStartAngle = Random.Range(0f, 359f);
         // Offsets the start by half the gap, so rotationStartAngle marks the middle of the gap.
-        rotatingCircle.Start_Angle = rotationStartAngle + (rotatingCircle.CircleMesh.endAngle - 360) / 2.0f;
-        rotatingCircle.MGameController = this;
+        rotatingCircle.StartAngle = rotationStartAngle + (rotatingCircle.CircleMesh.endAngle - 360) / 2.0f;
+        rotatingCircle.GameController = this;
 
         rotatingCircle.gameObject.transform.position = Vector3.zero;
         // If we animate the enter transition, start with radium at 0
@@ -456,22 +456,22 @@ public class GameController : MonoBehaviour
     public void SetMoveDiskPos()
     {
         GameObject containerParent = movingDisk.transform.parent.gameObject;
-        float size = 0f;
+        float angle;
         float disp = movingDiskRadius * 17 / (currentParentIndex >= 1 ? m_Circles[currentParentIndex - 1] : containerParent.GetComponent<RotatingCircle>()).CircleMesh.innerRadius;
 
         if (currentParentIndex >= 1)
         {
-            size = (m_Circles[currentParentIndex - 1].transform.rotation.eulerAngles.z + (360 - m_Circles[currentParentIndex - 1].CircleMesh.endAngle) - disp + 90) * Mathf.PI / 180;
+            angle = (m_Circles[currentParentIndex - 1].transform.rotation.eulerAngles.z + (360 - m_Circles[currentParentIndex - 1].CircleMesh.endAngle) - disp + 90) * Mathf.PI / 180;
         }
         else
         {
             RotatingCircle circleScript = containerParent.GetComponent<RotatingCircle>();
-            size = (circleScript.transform.rotation.eulerAngles.z + (360 - circleScript.CircleMesh.endAngle) / 2 - disp + 90) * Mathf.PI / 180;
+            angle = (circleScript.transform.rotation.eulerAngles.z + (360 - circleScript.CircleMesh.endAngle) / 2 - disp + 90) * Mathf.PI / 180;
         }
 
         // Each step inward shortens the radius by 12 units.
         distanceToCenter -= 12;
-        movingDisk.transform.position = new Vector3(distanceToCenter * Mathf.Cos(size), distanceToCenter * Mathf.Sin(size));
+        movingDisk.transform.position = new Vector3(distanceToCenter * Mathf.Cos(angle), distanceToCenter * Mathf.Sin(angle));
         if (currentParentIndex >= 1)
         {
             movingDisk.transform.SetParent(m_Circles[currentParentIndex - 1].transform);
@@ -518,7 +518,7 @@ public class GameController : MonoBehaviour
         isMoving = true;
         // Target radius is one ring step further out than slot index, which is slot index + 1 in
         // the shifted array.
-        float currentRadius = centerRadius + (startArcWidth + arcsSpacing) * (index + 1) + arcsSpacing;
+        float targetRadius = centerRadius + (startArcWidth + arcsSpacing) * (index + 1) + arcsSpacing;
         float startRadius = m_Circles[index].CircleMesh.innerRadius;
         float startTime = Time.time;
 
@@ -527,14 +527,14 @@ public class GameController : MonoBehaviour
             m_Circles[index].StopEnterToRadius();            
         }
 
-        while (!isGameOver && currentRadius - m_Circles[index].CircleMesh.innerRadius >= 0.05f)
+        while (!isGameOver && targetRadius - m_Circles[index].CircleMesh.innerRadius >= 0.05f)
         {
             // A factor of 10 makes the move take about 0.1 s.
-            m_Circles[index].CircleMesh.innerRadius = Mathf.Lerp(startRadius, currentRadius, (Time.time - startTime) * 10);
+            m_Circles[index].CircleMesh.innerRadius = Mathf.Lerp(startRadius, targetRadius, (Time.time - startTime) * 10);
             m_Circles[index].CircleCollider.radius = m_Circles[index].CircleMesh.innerRadius + (m_Circles[index].CircleMesh.circleWidth / 5);
             yield return null;
         }        
-        m_Circles[index].CircleMesh.innerRadius = currentRadius;
+        m_Circles[index].CircleMesh.innerRadius = targetRadius;
 
         // Wait till all circles move, then trigger End Tap
         if (++processedCircles >= NO_ARCS && !isGameOver)

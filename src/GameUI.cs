@@ -83,8 +83,8 @@ public class GameUI : MonoBehaviour
 
     public void onSoomlaStoreInitialized()
     {
-        PurchasableVirtualItem pvi_nfs = StoreInfo.GetPurchasableItemWithProductId("pro_package");
-        MarketItem  mi_nfs = ((PurchaseWithMarket)pvi_nfs.PurchaseType).MarketItem;
+        PurchasableVirtualItem proItem = StoreInfo.GetPurchasableItemWithProductId("pro_package");
+        MarketItem proMarketItem = ((PurchaseWithMarket)proItem.PurchaseType).MarketItem;
         // Owning pro clears ads and hides the purchase panel.
         if(DataManager.Instance.HasPro()) {
             IABHandler.Instance.AdScript.clearAllAds();

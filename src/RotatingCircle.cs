@@ -4,12 +4,12 @@ using UnityEngine;
 public class RotatingCircle : MonoBehaviour
 {
     // Turning speed in degrees a second, and which way.
-    public float M_Angle;
-    public bool M_Direction;
-    public float Start_Angle;
+    public float RotationSpeed;
+    public bool Direction;
+    public float StartAngle;
     public float SpaceStartAngle;
     public float SpaceOscilationSpeed;
-    public GameController MGameController;
+    public GameController GameController;
 
     private bool isTurning;
     private bool isEntering;
@@ -23,7 +23,7 @@ public class RotatingCircle : MonoBehaviour
     // Pooled rings are enabled again and again, so each use starts clean.
     void OnEnable()
     {
-        transform.rotation = Quaternion.Euler(0, 0, Start_Angle);
+        transform.rotation = Quaternion.Euler(0, 0, StartAngle);
         transform.localScale = new Vector3(1, 1, 1);
         isTurning = true;
         isEntering = false;
@@ -34,7 +34,7 @@ public class RotatingCircle : MonoBehaviour
     {
         if (isTurning)
         {
-            float step = (M_Direction ? M_Angle : -M_Angle) * Time.deltaTime;
+            float step = (Direction ? RotationSpeed : -RotationSpeed) * Time.deltaTime;
             transform.rotation = Quaternion.Euler(0, 0, transform.rotation.eulerAngles.z + step);
         }
     }
@@ -44,7 +44,7 @@ public class RotatingCircle : MonoBehaviour
         // Only the disk carries a MovingCircle; rings always overlap each other.
         if (other.GetComponent<MovingCircle>() != null)
         {
-            MGameController.CheckCollision(this);
+            GameController.CheckCollision(this);
         }
     }
 
