@@ -232,10 +232,10 @@ public class GameController : MonoBehaviour
         distanceToCenter = (startArcWidth + arcsSpacing) * NO_ARCS + arcsSpacing + movingDiskRadius / 2;
         // Angle in radians of the middle of ring 5's gap: its z rotation plus half the gap width
         // (360 minus endAngle), plus 90 degrees so that zero points up.
-        float angle = (m_Circles[5].gameObject.transform.rotation.eulerAngles.z + (360 - m_Circles[5].CircleMesh.endAngle) / 2 + 90) * Mathf.PI / 180;
+        float angle = (m_Circles[NO_ARCS - 1].gameObject.transform.rotation.eulerAngles.z + (360 - m_Circles[NO_ARCS - 1].CircleMesh.endAngle) / 2 + 90) * Mathf.PI / 180;
 
         movingDisk.transform.position = new Vector3(distanceToCenter * Mathf.Cos(angle), distanceToCenter * Mathf.Sin(angle));
-        movingDisk.transform.SetParent(m_Circles[5].transform);
+        movingDisk.transform.SetParent(m_Circles[NO_ARCS - 1].transform);
         currentParentIndex = (NO_ARCS - 1);
         isGameOver = false;
     }
@@ -508,7 +508,7 @@ public class GameController : MonoBehaviour
             currentParentIndex -= 1;
             isMoving = false;
         }
-        movingDisk.transform.localScale = new Vector3(1, 1, 1);
+        movingDisk.transform.localScale = Vector3.one;
         yield return null;
     }
 
@@ -545,9 +545,9 @@ public class GameController : MonoBehaviour
 
     public void OnTapEnd()
     {
-        movingDisk.transform.localScale = new Vector3(1, 1, 1);
+        movingDisk.transform.localScale = Vector3.one;
         // After the shift the disk rides the ring that was in slot 4, which becomes slot 5.
-        movingDisk.transform.SetParent(m_Circles[4].transform);
+        movingDisk.transform.SetParent(m_Circles[NO_ARCS - 2].transform);
         m_Circles[NO_ARCS - 1].CircleMeshRenderer.material = circleDisappearMaterial;
         m_Circles[NO_ARCS - 1].AnimateExit();
 

@@ -24,7 +24,7 @@ public class RotatingCircle : MonoBehaviour
     void OnEnable()
     {
         transform.rotation = Quaternion.Euler(0, 0, StartAngle);
-        transform.localScale = new Vector3(1, 1, 1);
+        transform.localScale = Vector3.one;
         isTurning = true;
         isEntering = false;
         IsOscilatingSpace = false;

@@ -122,7 +122,7 @@ namespace UnityEngine
         internal List<Transform> children = new List<Transform>();
         private Vector3 localPosition;
         private float localAngle;
-        public Vector3 localScale = new Vector3(1, 1, 1);
+        public Vector3 localScale = Vector3.one;
 
         public Transform parent { get; private set; }
 
